@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace LanbeVel
+{
+    /// <summary>
+    /// WiFi listener - receives the ID scanners' messages, one line a message
+    /// </summary>
+    public static class Class_SW3Listner
+    {
+        public static TcpListener listner = new TcpListener(IPAddress.Any, 0);
+        public static TcpClient client;
+        public static Thread t;
+        public static bool connected = false;
+
+        public static event EventHandler SW3Trigger;
+        public static event EventHandler BTrigger;
+        public static event EventHandler Trig_Add_SN;
+        public static event EventHandler Check_WiFi_true;
+        public static event EventHandler Check_WiFi_false;
+        public static event EventHandler Trig_Stop_connection;
+
+        /// <summary>
+        /// Listen on WiFi_IP : WiFi_Port and accept the scanners as they connect
+        /// </summary>
+        public static void MainListner()
+        {
+            try
+            {
+                listner = new TcpListener(IPAddress.Parse(Class_References.WiFi_IP), Convert.ToInt32(Class_References.WiFi_Port));
+                listner.Start();
+            }
+            catch
+            {
+                Class_References.Connection_Status = "Start";
+                Check_WiFi_false?.Invoke();
+                return;
+            }
+
+            Class_References.Connection_Status = "Stop";
+            Check_WiFi_true?.Invoke();
+
+            try
+            {
+                while (true)
+                {
+                    client = listner.AcceptTcpClient();
+                    connected = true;
+                    t = new Thread(Read_Scanner);
+                    t.IsBackground = true;
+                    t.Start(client);
+                }
+            }
+            catch (SocketException)
+            {
+                // listener stopped
+            }
+            catch (ObjectDisposedException)
+            {
+                // listener stopped
+            }
+        }
+
+        /// <summary>
+        /// Read one scanner's messages until it disconnects
+        /// </summary>
+        private static void Read_Scanner(object scanner)
+        {
+            try
+            {
+                StreamReader reader = new StreamReader(((TcpClient)scanner).GetStream());
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    Received(line);
+                }
+            }
+            catch
+            {
+                // connection closed, or a message that could not be handled
+            }
+
+            if (scanner == client)
+            {
+                connected = false;
+            }
+        }
+
+        /// <summary>
+        /// Button message BTn|serial, or a scan with nine fields split by ';'
+        /// </summary>
+        private static void Received(string line)
+        {
+            Class_References.Inputdata = line;
+
+            if (line.StartsWith("BT1") || line.StartsWith("BT2") || line.StartsWith("BT3"))
+            {
+                string[] button = line.Split('|');
+                Class_References.Which_SN = button.Length > 1 ? button[1] : string.Empty;
+
+                if (line.StartsWith("BT1"))
+                {
+                    Class_References.Which_TrigBTN = Class_References.TrigName1;
+                }
+                else if (line.StartsWith("BT2"))
+                {
+                    Class_References.Which_TrigBTN = Class_References.TrigName2;
+                }
+                else
+                {
+                    Class_References.Which_TrigBTN = Class_References.TrigName3;
+                }
+
+                BTrigger?.Invoke();
+            }
+            else if (Class_References.bool_ReadyToInsert)
+            {
+                Class_References.New_SN_ToInsert = line.Split(';')[7];
+                Trig_Add_SN?.Invoke();
+            }
+            else
+            {
+                SW3Trigger?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Stop listening and close the scanner's connection
+        /// </summary>
+        public static void stopConnection()
+        {
+            listner.Stop();
+            if (client != null)
+            {
+                client.Close();
+            }
+
+            connected = false;
+            Class_References.Connection_Status = "Start";
+            Check_WiFi_false?.Invoke();
+            Trig_Stop_connection?.Invoke();
+        }
+    }
+}
