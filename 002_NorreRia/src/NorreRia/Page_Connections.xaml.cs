@@ -180,7 +180,7 @@ namespace LanbeVel
         private void btn_StartExt_Click(object sender, RoutedEventArgs e)
         {
 
-            ExtLink_btn_click(this, EventArgs.Empty);
+            ExtLink_btn_click();
 
 
 

@@ -120,18 +120,18 @@ namespace LanbeVel
                 {
                     Save_DeviceChanges_TBL();
                     ChangesMade = false;                    
-                    PageGoBack.Invoke(null, EventArgs.Empty);
+                    PageGoBack.Invoke();
                 }
                 else
                 {
                     ChangesMade = false;
-                    PageGoBack.Invoke(null, EventArgs.Empty);
+                    PageGoBack.Invoke();
                 }
             }
             else
             {
                 ChangesMade = false;
-                PageGoBack.Invoke(null, EventArgs.Empty);
+                PageGoBack.Invoke();
             }
         }
 

@@ -36,7 +36,7 @@ namespace LanbeVel
 
         private void btn_return_Click(object sender, RoutedEventArgs e)
         {
-            PageGoBack.Invoke(null, EventArgs.Empty);
+            PageGoBack.Invoke();
         }
 
         #endregion
@@ -185,7 +185,7 @@ namespace LanbeVel
             OLEConnection_DeviceList.Close();
             this.Cursor = System.Windows.Input.Cursors.Arrow;
             MessageBox.Show("Registration completed successfully", "Registration", MessageBoxButton.OK, MessageBoxImage.Information);
-            PageGoBack.Invoke(null, EventArgs.Empty);
+            PageGoBack.Invoke();
         }
 
         private void btn_Browse_Click(object sender, RoutedEventArgs e)

@@ -229,7 +229,7 @@ namespace LanbeVel
 
         private void btn_return_Click(object sender, RoutedEventArgs e)
         {
-            PageGoBack(this, EventArgs.Empty); //Go back to previous
+            PageGoBack(); //Go back to previous
         }
 
         private void txt_Trigger1_TextChanged(object sender, TextChangedEventArgs e)

@@ -183,7 +183,7 @@ namespace LanbeVel
             else
             {
                 Add_Device();
-                PageGoBack(this, EventArgs.Empty);
+                PageGoBack();
             }
         }
 
@@ -262,7 +262,7 @@ namespace LanbeVel
         private void btn_Cancel_Click(object sender, RoutedEventArgs e)
         {
             // go back
-            PageGoBack(this, EventArgs.Empty);
+            PageGoBack();
         }
 
         private void txt_DevSerial_GotFocus(object sender, RoutedEventArgs e)
@@ -278,7 +278,7 @@ namespace LanbeVel
         /// <summary>
         /// Insert card number from SoftwinListener.
         /// </summary>
-        private void Insert_NewSN(object sender, EventArgs e)
+        private void Insert_NewSN()
         {
             // insert scanned serial number
             // this method allows for allocation of serial numbers during the add device page
