@@ -540,13 +540,13 @@ namespace LanbeVel
                     Class_References.Ext_IP = "127.0.0.1";
                 }
 
-                if (vreg.GetValue("SQL_InstanceName") != null)
+                if (vreg.GetValue("SQLInstanceName") != null)
                 {
-                    Class_References.SQL_InstanceName = Convert.ToString(vreg.GetValue("SQL_InstanceName"));
+                    Class_References.SQL_InstanceName = Convert.ToString(vreg.GetValue("SQLInstanceName"));
                 }
                 else
                 {
-                    preg.SetValue("SQL_InstanceName", "SQL_Instance_Name");
+                    preg.SetValue("SQLInstanceName", "SQL_Instance_Name");
                     Class_References.SQL_InstanceName = "SQL_Instance_Name";
                 }
 
