@@ -2359,11 +2359,11 @@ namespace LanbeVel
                     version = text.Split('.');
                 }
 
-                string server = string.Join(version[0], version[1], version[2], version[3]);
+                string server = string.Concat(version[0], version[1], version[2], version[3]);
                 int serverv = Convert.ToInt32(server);
 
                 string[] local = this.AssemblyVersion.Split('.');
-                string useing = string.Join(local[0], local[1], local[2], local[3]);
+                string useing = string.Concat(local[0], local[1], local[2], local[3]);
                 int userv = Convert.ToInt32(useing);
 
                 if (serverv > userv)
