@@ -1506,7 +1506,7 @@ namespace LanbeVel
             }
             else
             {
-                this.Adapter_Data_CheckDup = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE ID_NUMBER = ? AND  REFERENCE > 0 AND REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE > " + Class_References.CardDB_StopXREF.ToString(), this.OLEConnection_Data_CheckDup);
+                this.Adapter_Data_CheckDup = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE ID_NUMBER = ? AND  REFERENCE > 0 AND REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE < " + Class_References.CardDB_StopXREF.ToString(), this.OLEConnection_Data_CheckDup);
                 this.Adapter_Data_CheckDup.SelectCommand.Parameters.AddWithValue("?", Class_References.data_IDnum ?? string.Empty);
                 this.Builder_Data_CheckDup = new OleDbCommandBuilder(this.Adapter_Data_CheckDup);
                 this.Adapter_Data_CheckDup.Fill(this.TBL_Data_CheckDup);
