@@ -75,6 +75,20 @@ namespace LanbeVel
             this.Cursor = Cursors.Arrow;
         }
 
+        /// <summary>
+        /// The device selected in the list; asks to select one when there is none
+        /// </summary>
+        private device Selected_Device()
+        {
+            device selected = lv_Devices.SelectedItem as device;
+            if (selected == null)
+            {
+                MessageBox.Show("Select a device to continue.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+
+            return selected;
+        }
+
         private void btn_Add_Click(object sender, RoutedEventArgs e)
         {
             Page_AddDevice_Trigger();
@@ -82,10 +96,9 @@ namespace LanbeVel
 
         private void btn_Edit_Click(object sender, RoutedEventArgs e)
         {
-            device selected = lv_Devices.SelectedItem as device;
+            device selected = Selected_Device();
             if (selected == null)
             {
-                MessageBox.Show("Select a device to continue.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
@@ -110,10 +123,9 @@ namespace LanbeVel
 
         private void btn_Register_Click(object sender, RoutedEventArgs e)
         {
-            device selected = lv_Devices.SelectedItem as device;
+            device selected = Selected_Device();
             if (selected == null)
             {
-                MessageBox.Show("Select a device to continue.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
