@@ -28,18 +28,20 @@ namespace LanbeVel
         /// </summary>
         public static void MainListner()
         {
+            TcpListener starting;
             try
             {
-                listner = new TcpListener(IPAddress.Parse(Class_References.WiFi_IP), Convert.ToInt32(Class_References.WiFi_Port));
-                listner.Start();
+                starting = new TcpListener(IPAddress.Parse(Class_References.WiFi_IP), Convert.ToInt32(Class_References.WiFi_Port));
+                starting.Start();
             }
             catch
             {
-                Class_References.Connection_Status = "Start";
+                // not this computer's address, or the port is taken
                 Check_WiFi_false?.Invoke();
                 return;
             }
 
+            listner = starting;
             Class_References.Connection_Status = "Stop";
             Check_WiFi_true?.Invoke();
 
