@@ -110,7 +110,7 @@ public class ExternalLinkInterface
                     {
                         this.server.Close();
                         this.server = null;
-                        break;
+                        return "Connection with the Softwin3 server closed";
                     }
 
                     if (one[0] == '\n')
