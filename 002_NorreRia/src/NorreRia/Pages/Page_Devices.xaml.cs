@@ -36,6 +36,12 @@ namespace LanbeVel
             Load_Devices();
         }
 
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // MainWindow opens a new Devices page each time: the one left stops reloading
+            MainWindow.PageEdit_UpdatDevices_Trigger -= this.Load_Devices;
+        }
+
         /// <summary>
         /// Load the registered scanners from Devices.mdb
         /// </summary>
