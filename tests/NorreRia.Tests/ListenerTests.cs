@@ -64,21 +64,64 @@ namespace NorreRia.Tests
         }
 
         [Fact]
-        public void Scan_raises_SW3Trigger_with_the_line()
+        public void Scan_raises_SW3Trigger_with_the_line_and_gets_its_answer_back()
         {
-            ManualResetEvent raised = new ManualResetEvent(false);
-            EventHandler handler = () => raised.Set();
+            string seen = null;
+            string left = null;
+            EventHandler handler = () =>
+            {
+                seen = Class_References.Inputdata;
+                left = Class_References.Response;
+                Class_References.Response = "Entry Mode:\nAccess Granted Transaction";
+            };
             Class_SW3Listner.SW3Trigger += handler;
             try
             {
                 Start_Listener();
                 Assert.Equal("Stop", Class_References.Connection_Status);
-                using (Send(Scan))
+                Class_References.Response = "previous scan's answer";
+                using (TcpClient scanner = Send(Scan))
                 {
-                    Assert.True(raised.WaitOne(WaitMs));
+                    scanner.ReceiveTimeout = WaitMs;
+                    StreamReader answer = new StreamReader(scanner.GetStream());
+                    Assert.Equal("Entry Mode:", answer.ReadLine());
+                    Assert.Equal("Access Granted Transaction", answer.ReadLine());
                 }
 
-                Assert.Equal(Scan, Class_References.Inputdata);
+                Assert.Equal(Scan, seen);
+                Assert.Equal(string.Empty, left);
+            }
+            finally
+            {
+                Class_SW3Listner.SW3Trigger -= handler;
+            }
+        }
+
+        [Fact]
+        public void Scan_that_fails_leaves_the_connection_reading_the_next_scan()
+        {
+            int scans = 0;
+            ManualResetEvent second = new ManualResetEvent(false);
+            EventHandler handler = () =>
+            {
+                if (++scans == 1)
+                {
+                    throw new InvalidOperationException("database error");
+                }
+
+                second.Set();
+            };
+            Class_SW3Listner.SW3Trigger += handler;
+            try
+            {
+                Start_Listener();
+                using (TcpClient scanner = Send(Scan))
+                {
+                    StreamWriter writer = new StreamWriter(scanner.GetStream());
+                    writer.Write(Scan + "\n");
+                    writer.Flush();
+                    Assert.True(second.WaitOne(WaitMs));
+                }
             }
             finally
             {

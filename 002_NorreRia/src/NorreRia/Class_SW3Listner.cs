@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace LanbeVel
@@ -15,6 +16,7 @@ namespace LanbeVel
         public static TcpClient client;
         public static Thread t;
         public static bool connected = false;
+        private static readonly object Received_Lock = new object();
 
         public static event EventHandler SW3Trigger;
         public static event EventHandler BTrigger;
@@ -67,24 +69,37 @@ namespace LanbeVel
         }
 
         /// <summary>
-        /// Read one scanner's messages until it disconnects
+        /// Read one scanner's messages until it disconnects; a message that fails does not end the connection
         /// </summary>
         private static void Read_Scanner(object scanner)
         {
+            TcpClient scannerClient = (TcpClient)scanner;
             try
             {
-                StreamReader reader = new StreamReader(((TcpClient)scanner).GetStream());
+                NetworkStream stream = scannerClient.GetStream();
+                StreamReader reader = new StreamReader(stream);
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    Received(line);
+                    try
+                    {
+                        lock (Received_Lock)
+                        {
+                            Received(line, stream);
+                        }
+                    }
+                    catch
+                    {
+                        // a message that could not be handled: read the next one
+                    }
                 }
             }
             catch
             {
-                // connection closed, or a message that could not be handled
+                // connection closed
             }
 
+            scannerClient.Close();
             if (scanner == client)
             {
                 connected = false;
@@ -94,7 +109,7 @@ namespace LanbeVel
         /// <summary>
         /// Button message BTn|serial, or a scan with nine fields split by ';'
         /// </summary>
-        private static void Received(string line)
+        private static void Received(string line, Stream scanner)
         {
             Class_References.Inputdata = line;
 
@@ -125,7 +140,14 @@ namespace LanbeVel
             }
             else
             {
+                // MainWindow leaves the scan's answer in Response; it goes back to the scanner that sent it
+                Class_References.Response = string.Empty;
                 SW3Trigger?.Invoke();
+                if (!string.IsNullOrEmpty(Class_References.Response))
+                {
+                    byte[] answer = Encoding.UTF8.GetBytes(Class_References.Response + "\n");
+                    scanner.Write(answer, 0, answer.Length);
+                }
             }
         }
 
