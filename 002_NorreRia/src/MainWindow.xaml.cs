@@ -2107,6 +2107,7 @@ namespace LanbeVel
 
                 this.Adapter_Device.Update(this.TBL_Device);
                 this.OLEConnection_Device.Close();
+                this.Load_DeviceRegistration_List();
 
                 this.Cursor = Cursors.Arrow;
 

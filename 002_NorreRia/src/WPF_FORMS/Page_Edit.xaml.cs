@@ -119,6 +119,7 @@ namespace LanbeVel
                 if (result == MessageBoxResult.Yes)
                 {
                     Save_DeviceChanges_TBL();
+                    Load_DeviceRegistration_List();
                     ChangesMade = false;                    
                     PageGoBack.Invoke();
                 }
@@ -229,6 +230,25 @@ namespace LanbeVel
        
         private void Load_DeviceRegistration_List()
         {
+            //Show_As_Busy
+            this.Cursor = System.Windows.Input.Cursors.Wait;
+
+            //Microsoft Access 
+            string DB_Path = System.IO.Directory.GetCurrentDirectory();
+            DB_Path = DB_Path + @"\Devices.mdb";
+            OLEConnection_DeviceList.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + DB_Path + @";Persist Security Info=False";
+            OLEConnection_DeviceList.Open();
+            TBL_DeviceList.Clear();
+            Adapter_DeviceList = new OleDbDataAdapter("SELECT DISTINCT DEVICE_REGNO, ENTRY_READERREF, EXIT_READERREF, DEVICE_VERIFY, VERIFY_REGIS FROM SCANNERS", OLEConnection_DeviceList);
+            Builder_DeviceList = new OleDbCommandBuilder(Adapter_DeviceList);
+            Adapter_DeviceList.Fill(TBL_DeviceList);
+            Class_References.list_All_items.Clear();
+            foreach (DataRow dr in TBL_DeviceList.Rows)
+            {
+                Class_References.list_All_items.Add(new Tuple<string, int, int, bool, bool>(Convert.ToString(dr[0]), Convert.ToInt32(dr[1]), Convert.ToInt32(dr[2]), Convert.ToBoolean(dr[3]), Convert.ToBoolean(dr[4])));
+            }
+            OLEConnection_DeviceList.Close();
+            this.Cursor = System.Windows.Input.Cursors.Arrow;
         }
 
 
