@@ -1318,7 +1318,7 @@ namespace LanbeVel
                     }
                     else
                     {
-                        this.Adapter_SendDataSW3_DB_SQL = new SqlDataAdapter("SELECT DISTINCT REFERENCE, NAME, FIRST_NAMES, E_MAIL, CAR_REGIS, PH_CELL, CD_ISSUE, CD_EXPIRE, STATUS, AREA_GRP, ID_NUMBER, REF2 FROM CARD_DATA WHERE (ID_NUMBER = @ID_NUMBER OR STATUS = 0) AND REFERENCE >= " + Class_References.CardDB_StartXREF.ToString() + "AND REFERENCE <= " + Class_References.CardDB_StopXREF.ToString(), this.SQLConnection_SendDataSW3_DB);
+                        this.Adapter_SendDataSW3_DB_SQL = new SqlDataAdapter("SELECT DISTINCT REFERENCE, NAME, FIRST_NAMES, E_MAIL, CAR_REGIS, PH_CELL, CD_ISSUE, CD_EXPIRE, STATUS, AREA_GRP, ID_NUMBER, REF2 FROM CARD_DATA WHERE (ID_NUMBER = @ID_NUMBER OR STATUS = 0) AND REFERENCE >= " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE <= " + Class_References.CardDB_StopXREF.ToString(), this.SQLConnection_SendDataSW3_DB);
                         this.Adapter_SendDataSW3_DB_SQL.SelectCommand.Parameters.AddWithValue("@ID_NUMBER", Class_References.data_IDnum ?? string.Empty);
                     }
 
@@ -1339,7 +1339,7 @@ namespace LanbeVel
                     }
                     else
                     {
-                        this.Adapter_SendDataSW3_DB = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, NAME, FIRST_NAMES, E_MAIL, CAR_REGIS, PH_CELL, CD_ISSUE, CD_EXPIRE, STATUS, AREA_GRP, ID_NUMBER, REF2 FROM CARD_DATA WHERE (STATUS = 0 OR ID_NUMBER = ?) AND REFERENCE >= " + Class_References.CardDB_StartXREF.ToString() + "AND REFERENCE <= " + Class_References.CardDB_StopXREF.ToString(), this.OLEConnection_SendDataSW3_DB);
+                        this.Adapter_SendDataSW3_DB = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, NAME, FIRST_NAMES, E_MAIL, CAR_REGIS, PH_CELL, CD_ISSUE, CD_EXPIRE, STATUS, AREA_GRP, ID_NUMBER, REF2 FROM CARD_DATA WHERE (STATUS = 0 OR ID_NUMBER = ?) AND REFERENCE >= " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE <= " + Class_References.CardDB_StopXREF.ToString(), this.OLEConnection_SendDataSW3_DB);
                         this.Adapter_SendDataSW3_DB.SelectCommand.Parameters.AddWithValue("?", Class_References.data_IDnum ?? string.Empty);
                     }
 
@@ -1839,7 +1839,7 @@ namespace LanbeVel
 
             try
             {
-                string Commandl = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S35 X0 + V0]";
+                string Commandl = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S35 X0 V0]";
                 this.external_Link.TransmitMessage(Commandl);
             }
             catch (Exception)
@@ -1861,7 +1861,7 @@ namespace LanbeVel
 
             try
             {
-                string Commandl = "T3000[T1 N1 S24 X" + Class_References.SW3_CardDB_Used_Ref.ToString() + " V0]";
+                string Commandl = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S24 X" + Class_References.SW3_CardDB_Used_Ref.ToString() + " V0]";
                 this.external_Link.TransmitMessage(Commandl);
 
                 Class_References.Response = "Exit Mode:\nAccess Granted Transaction";
