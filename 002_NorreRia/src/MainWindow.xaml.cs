@@ -2251,6 +2251,7 @@ namespace LanbeVel
 
         private void MenuItem_AI_Click(object sender, RoutedEventArgs e)
         {
+            MessageBox.Show("CALLAREL_IDScan Server\nVersion: " + this.AssemblyVersion, "About", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         #region ***ToggleTriggers***
