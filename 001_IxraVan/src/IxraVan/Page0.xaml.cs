@@ -135,6 +135,7 @@ namespace DalbeNo
         {
             if (chk_SQL.IsChecked.Value)
             {
+                Reg_Save.SetValue("DBType", "SQL");
                 Class_References.DB_Type = "SQL";
 
                 chk_ACCESS.IsChecked = false;
@@ -157,6 +158,7 @@ namespace DalbeNo
             }
             else
             {
+                Reg_Save.SetValue("DBType", "Access");
                 Class_References.DB_Type = "Access";
 
                 chk_ACCESS.IsChecked = true;
@@ -288,6 +290,7 @@ namespace DalbeNo
                 Console.WriteLine("SQL open");
 
                 Reg_Save.SetValue("InstancePath", txt_TypeInfo.Text);
+                Reg_Save.SetValue("SQLInstanceName", txt_TypeInfo.Text);
 
                 Class_References.SQL_InstanceName = txt_TypeInfo.Text;
                 Class_References.SQL_ConnectOK = false;
