@@ -36,15 +36,13 @@ public class ExternalLinkInterface
     }
 
     /// <summary>
-    /// Start listening and accept the Softwin3 server's connection in the background.
+    /// Start listening and accept the Softwin3 server's connection in the background; called
+    /// again, it closes the previous listener and connection first, so a new address is used.
     /// Throws when it can not listen on ListenIP : ListenPort.
     /// </summary>
     public void InitializeInterface()
     {
-        if (this.listener != null)
-        {
-            return;
-        }
+        this.FinalizeInterface();
 
         TcpListener newListener = new TcpListener(this.ListenIP, this.ListenPort);
         newListener.Start();
