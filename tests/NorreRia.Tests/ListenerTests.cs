@@ -184,15 +184,36 @@ namespace NorreRia.Tests
         }
 
         [Fact]
-        public void Stop_refuses_new_connections_and_resets_status()
+        public void Stop_closes_every_scanner_refuses_new_connections_and_resets_status()
         {
             bool stopped = false;
+            int scans = 0;
+            ManualResetEvent bothRead = new ManualResetEvent(false);
             EventHandler handler = () => stopped = true;
+            EventHandler scanHandler = () =>
+            {
+                if (Interlocked.Increment(ref scans) == 2)
+                {
+                    bothRead.Set();
+                }
+            };
             Class_SW3Listner.Trig_Stop_connection += handler;
+            Class_SW3Listner.SW3Trigger += scanHandler;
             try
             {
                 Start_Listener();
-                Class_SW3Listner.stopConnection();
+                using (TcpClient first = Send(Scan))
+                using (TcpClient second = Send(Scan))
+                {
+                    Assert.True(bothRead.WaitOne(WaitMs));
+                    Class_SW3Listner.stopConnection();
+
+                    // the server closes both connections: each scanner reads the end of its stream
+                    first.ReceiveTimeout = WaitMs;
+                    second.ReceiveTimeout = WaitMs;
+                    Assert.Equal(0, first.GetStream().Read(new byte[1], 0, 1));
+                    Assert.Equal(0, second.GetStream().Read(new byte[1], 0, 1));
+                }
 
                 Assert.Equal("Start", Class_References.Connection_Status);
                 Assert.True(stopped);
@@ -201,6 +222,7 @@ namespace NorreRia.Tests
             finally
             {
                 Class_SW3Listner.Trig_Stop_connection -= handler;
+                Class_SW3Listner.SW3Trigger -= scanHandler;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -16,6 +17,7 @@ namespace LanbeVel
         public static TcpClient client;
         public static Thread t;
         public static bool connected = false;
+        private static readonly List<TcpClient> clients = new List<TcpClient>();
         private static readonly object Received_Lock = new object();
 
         public static event EventHandler SW3Trigger;
@@ -52,6 +54,11 @@ namespace LanbeVel
                 while (true)
                 {
                     client = listner.AcceptTcpClient();
+                    lock (clients)
+                    {
+                        clients.Add(client);
+                    }
+
                     connected = true;
                     t = new Thread(Read_Scanner);
                     t.IsBackground = true;
@@ -100,6 +107,11 @@ namespace LanbeVel
             }
 
             scannerClient.Close();
+            lock (clients)
+            {
+                clients.Remove(scannerClient);
+            }
+
             if (scanner == client)
             {
                 connected = false;
@@ -152,14 +164,14 @@ namespace LanbeVel
         }
 
         /// <summary>
-        /// Stop listening and close the scanner's connection
+        /// Stop listening and close every scanner's connection
         /// </summary>
         public static void stopConnection()
         {
             listner.Stop();
-            if (client != null)
+            lock (clients)
             {
-                client.Close();
+                clients.ForEach(scanner => scanner.Close());
             }
 
             connected = false;
