@@ -933,6 +933,7 @@ namespace LanbeVel
                     }
 
                     MessageBox.Show("SQL Connection Error. Find visitor failed", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
             }
             else // Access
@@ -1180,6 +1181,7 @@ namespace LanbeVel
                 catch
                 {
                     MessageBox.Show("SQL Connection Error. Saving visitor failed", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                 }
             }
             else
