@@ -480,7 +480,7 @@ namespace LanbeVel
                     Class_SW3Listner.t.Abort();
                 }
 
-                MainWindow.t_StartSW3Listner.Abort();
+                MainWindow.t_StartSW3Listner?.Abort();
                 Environment.Exit(0);
             }
             else
