@@ -210,7 +210,7 @@ namespace LanbeVel
 
         private void cmb_EntryReaders_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (cmb_EntryReaders.SelectedIndex > 0)
+            if (cmb_EntryReaders.SelectedIndex >= 0)
             {
                 Class_References.Entry_ReaderRef = cmb_EntryReaders.SelectedIndex;
                 Class_References.Entry_Readername = cmb_EntryReaders.SelectedValue.ToString();
@@ -220,7 +220,7 @@ namespace LanbeVel
 
         private void cmb_ExitReaders_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (cmb_ExitReaders.SelectedIndex > 0)
+            if (cmb_ExitReaders.SelectedIndex >= 0)
             {
                 Class_References.Exit_ReaderRef = cmb_ExitReaders.SelectedIndex;
                 Class_References.Exit_Readername = cmb_ExitReaders.SelectedValue.ToString();
