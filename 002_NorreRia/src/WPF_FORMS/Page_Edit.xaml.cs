@@ -300,6 +300,12 @@ namespace LanbeVel
         {
             if (Changetext == true)
             {
+                if (!int.TryParse(txt_New_DeviceRef.Text, out _))
+                {
+                    // not a number: keep the device's number
+                    txt_New_DeviceRef.Text = Convert.ToString(Class_References.Device_Selected_No);
+                }
+
                 Class_References.Device_No = Convert.ToInt32(txt_New_DeviceRef.Text);
                 ChangesMade = true;
             }

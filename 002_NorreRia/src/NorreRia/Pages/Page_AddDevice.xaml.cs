@@ -176,7 +176,7 @@ namespace LanbeVel
 
         private void btn_add_Click(object sender, RoutedEventArgs e)
         {
-            if ((String.IsNullOrEmpty(txt_DevName.Text)) || (String.IsNullOrEmpty(txt_DevNo.Text)) || (String.IsNullOrEmpty(txt_DevSerial.Text)))
+            if ((String.IsNullOrEmpty(txt_DevName.Text)) || (String.IsNullOrEmpty(txt_DevNo.Text)) || (String.IsNullOrEmpty(txt_DevSerial.Text)) || !int.TryParse(txt_DevNo.Text, out _))
             {
                 MessageBox.Show("All information must be supplied to continue.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
