@@ -275,9 +275,10 @@ namespace DalbeNo
             OLEConnectionAccess_SW3BioTemplet.Open();
 
             Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
-            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = ? WHERE REFERENCE > 0";
             using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query_wav, OLEConnectionAccess_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("?", bytes);
                 command.ExecuteNonQuery();
             }
             OLEConnectionAccess_SW3BioTemplet.Close();
@@ -291,14 +292,16 @@ namespace DalbeNo
             SQLConnection_SW3BioTemplet.Open();
 
             Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
-            string query_f2 = @"UPDATE FP_CARDS SET [FINGER2] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_f2 = @"UPDATE FP_CARDS SET [FINGER2] = @TEMPLET WHERE REFERENCE > 0";
             using (SqlCommand command = new SqlCommand(query_f2, SQLConnection_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("@TEMPLET", bytes);
                 command.ExecuteNonQuery();
             }
-            string query_f2_2 = @"UPDATE FP_CARDS SET [FINGER2_2] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_f2_2 = @"UPDATE FP_CARDS SET [FINGER2_2] = @TEMPLET WHERE REFERENCE > 0";
             using (SqlCommand command = new SqlCommand(query_f2_2, SQLConnection_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("@TEMPLET", bytes);
                 command.ExecuteNonQuery();
             }
             string query_qface = @"UPDATE FP_CARDS SET [Q_FACE] = 10 WHERE REFERENCE > 0";
@@ -306,19 +309,22 @@ namespace DalbeNo
             {
                 command.ExecuteNonQuery();
             }
-            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
             using (SqlCommand command = new SqlCommand(query_wav, SQLConnection_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("@TEMPLET", bytes);
                 command.ExecuteNonQuery();
             }
-            string query_pt = @"UPDATE FP_CARDS SET [PALMTEMPLATE] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_pt = @"UPDATE FP_CARDS SET [PALMTEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
             using (SqlCommand command = new SqlCommand(query_pt, SQLConnection_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("@TEMPLET", bytes);
                 command.ExecuteNonQuery();
             }
-            string query_fv = @"UPDATE FP_CARDS SET [FVP_1] = '" + bytes + "' WHERE REFERENCE > 0";
+            string query_fv = @"UPDATE FP_CARDS SET [FVP_1] = @TEMPLET WHERE REFERENCE > 0";
             using (SqlCommand command = new SqlCommand(query_fv, SQLConnection_SW3BioTemplet))
             {
+                command.Parameters.AddWithValue("@TEMPLET", bytes);
                 command.ExecuteNonQuery();
             }
             SQLConnection_SW3BioTemplet.Close();
