@@ -214,6 +214,8 @@ namespace DalbeNo
 
                 chk_SQL.IsChecked = true;
 
+                txt_TypeInfo.Visibility = Visibility.Visible;
+
                 if (Reg_Get.GetValue("SQLInstanceName") == null)
                 {
                     txt_TypeInfo.Text = "";
