@@ -192,25 +192,25 @@ namespace LanbeVel
             if (ChangeTrig1)
             {
                 String STRINGCOMMAND = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER1] = ? WHERE REFERENCE = 1";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER1", txt_Trigger1.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER1", txt_Trigger1.Text); cmd.ExecuteNonQuery(); }
                 String STRINGCOMMAND2 = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER1] = ? WHERE REFERENCE = 2";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER1", txt_name1.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER1", txt_name1.Text); cmd.ExecuteNonQuery(); }
                 ChangeTrig1 = false;
             }
             if (ChangeTrig2)
             {
                 String STRINGCOMMAND = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER2] = ? WHERE REFERENCE = 1";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER2", txt_Trigger2.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER2", txt_Trigger2.Text); cmd.ExecuteNonQuery(); }
                 String STRINGCOMMAND2 = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER2] = ? WHERE REFERENCE = 2";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER2", txt_name2.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER2", txt_name2.Text); cmd.ExecuteNonQuery(); }
                 ChangeTrig2 = false;
             }
             if (ChangeTrig3)
             {
                 String STRINGCOMMAND = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER3] = ? WHERE REFERENCE = 1";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER3", txt_Trigger3.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER3", txt_Trigger3.Text); cmd.ExecuteNonQuery(); }
                 String STRINGCOMMAND2 = "UPDATE [BUTTON_TRIGGERS] SET [TRIGGER3] = ? WHERE REFERENCE = 2";
-                using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { YWAcmd.Parameters.AddWithValue("@TRIGGER3", txt_name3.Text); YWAcmd.ExecuteNonQuery(); }
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND2, OLEConnection_Trigger)) { cmd.Parameters.AddWithValue("@TRIGGER3", txt_name3.Text); cmd.ExecuteNonQuery(); }
                 ChangeTrig3 = false;
             }
 
@@ -291,14 +291,14 @@ namespace LanbeVel
             String trigger = "T3 N" + outputno + " S50 X0 V1";
 
             String STRINGCOMMAND = "INSERT INTO READER_TRIGGERS (READER_XREF,READER_NAME,OUTPUT_XREF,OUTPUT_NAME,EVENT_TRIGGER) " + "VALUES(?,?,?,?,?)";
-            using (OleDbCommand YWAcmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger))
+            using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger))
             {
-                YWAcmd.Parameters.AddWithValue("@READER_XREF", readerno);
-                YWAcmd.Parameters.AddWithValue("@READER_NAME", reader);
-                YWAcmd.Parameters.AddWithValue("@OUTPUT_XREF", outputno);
-                YWAcmd.Parameters.AddWithValue("@OUTPUT_NAME", output);
-                YWAcmd.Parameters.AddWithValue("@EVENT_TRIGGER", trigger);
-                YWAcmd.ExecuteNonQuery();
+                cmd.Parameters.AddWithValue("@READER_XREF", readerno);
+                cmd.Parameters.AddWithValue("@READER_NAME", reader);
+                cmd.Parameters.AddWithValue("@OUTPUT_XREF", outputno);
+                cmd.Parameters.AddWithValue("@OUTPUT_NAME", output);
+                cmd.Parameters.AddWithValue("@EVENT_TRIGGER", trigger);
+                cmd.ExecuteNonQuery();
             }
             OLEConnection_Trigger.Close();
             this.Cursor = Cursors.Arrow;
