@@ -765,17 +765,17 @@ namespace LanbeVel
                     {
                         if (Class_References.Triggered_EntryExit == 0)
                         {
-                            Class_References.Triggered_ReaderRef = Convert.ToInt32(device.Item2);
+                            Class_References.Triggered_ReaderRef = device.Item2;
                             Class_References.data_Direction = "Entry";
                         }
                         else
                         {
-                            Class_References.Triggered_ReaderRef = Convert.ToInt32(device.Item3);
+                            Class_References.Triggered_ReaderRef = device.Item3;
                             Class_References.data_Direction = "Exit";
                         }
 
-                        Class_References.Verify = Convert.ToBoolean(device.Item4);
-                        Class_References.ChkRegis = Convert.ToBoolean(device.Item5);
+                        Class_References.Verify = device.Item4;
+                        Class_References.ChkRegis = device.Item5;
                         Class_References.IsRegisterd = true;
                     }
                 }

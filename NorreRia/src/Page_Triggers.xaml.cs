@@ -330,7 +330,7 @@ namespace LanbeVel
                     nameOutput = Convert.ToString(row[4]),
                     ExtEvent = Convert.ToString(row[5]),
                 });
-                Class_References.list_ReaderOutput.Add(new Tuple<int, string, string, string, string, string>((Int16)Convert.ToInt16(row[0]), row[1].ToString(), row[2].ToString(), row[3].ToString(), row[4].ToString(), row[5].ToString()));
+                Class_References.list_ReaderOutput.Add(new Tuple<int, string, string, string, string, string>(Convert.ToInt16(row[0]), row[1].ToString(), row[2].ToString(), row[3].ToString(), row[4].ToString(), row[5].ToString()));
             }
 
             OLEConnection_ReadeOutputList.Close();

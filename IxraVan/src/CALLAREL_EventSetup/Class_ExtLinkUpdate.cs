@@ -157,7 +157,7 @@ namespace DalbeNo
 
                 TBL_ExtLink.Clear();
 
-                Adapter_SQLDB = new SqlDataAdapter("SELECT * FROM EXT_LINK_MSGS WHERE LINK_REF IS NULL and REFERENCE > 0 OR LINK_REF = " + Convert.ToInt32(Class_References.PC_Listen_Ref).ToString() + "", SQLConnection_SQLDB);
+                Adapter_SQLDB = new SqlDataAdapter("SELECT * FROM EXT_LINK_MSGS WHERE LINK_REF IS NULL and REFERENCE > 0 OR LINK_REF = " + Class_References.PC_Listen_Ref.ToString() + "", SQLConnection_SQLDB);
                 Builder_SQLDB = new SqlCommandBuilder(Adapter_SQLDB);
                 Adapter_SQLDB.Fill(TBL_ExtLink);
             }
@@ -176,7 +176,7 @@ namespace DalbeNo
 
                 TBL_ExtLink.Clear();
 
-                Adapter_AccessDB = new OleDbDataAdapter("SELECT * FROM EXT_LINK_MSGS WHERE LINK_REF IS NULL and REFERENCE > 0 OR LINK_REF = " + Convert.ToInt32(Class_References.PC_Listen_Ref).ToString() + "", OLEConnection_AccessDB);
+                Adapter_AccessDB = new OleDbDataAdapter("SELECT * FROM EXT_LINK_MSGS WHERE LINK_REF IS NULL and REFERENCE > 0 OR LINK_REF = " + Class_References.PC_Listen_Ref.ToString() + "", OLEConnection_AccessDB);
                 Builder_AccessDB = new OleDbCommandBuilder(Adapter_AccessDB);
                 Adapter_AccessDB.Fill(TBL_ExtLink);
             }
@@ -200,10 +200,10 @@ namespace DalbeNo
             else
             {
                 Console.WriteLine("rows gekry - " + TBL_ExtLink.Rows.Count.ToString());
-                TBL_ExtLink.Rows[0]["LINK_REF"] = Convert.ToInt32(Class_References.PC_Listen_Ref);
+                TBL_ExtLink.Rows[0]["LINK_REF"] = Class_References.PC_Listen_Ref;
                 TBL_ExtLink.Rows[0]["MESSAGE"] = "T2100";
 
-                TBL_ExtLink.Rows[1]["LINK_REF"] = Convert.ToInt32(Class_References.PC_Listen_Ref);
+                TBL_ExtLink.Rows[1]["LINK_REF"] = Class_References.PC_Listen_Ref;
                 TBL_ExtLink.Rows[1]["MESSAGE"] = "T3000";
                      if (Class_References.DB_Type == "SQL")
                      {

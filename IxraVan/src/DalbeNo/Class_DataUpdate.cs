@@ -120,13 +120,13 @@ namespace DalbeNo
                 {
                     if (Convert.ToInt32(row["REFERENCE"]) == 47)
                     {
-                        row[1] = Convert.ToString("Face Add - Hikvision");
-                        row[2] = Convert.ToString("Face Add - Hikvision");
+                        row[1] = "Face Add - Hikvision";
+                        row[2] = "Face Add - Hikvision";
                     }
                     if (Convert.ToInt32(row["REFERENCE"]) == 48)
                     {
-                        row[1] = Convert.ToString("Face Remove - Hikvision");
-                        row[2] = Convert.ToString("Face Remove - Hikvision");
+                        row[1] = "Face Remove - Hikvision";
+                        row[2] = "Face Remove - Hikvision";
                     }
                 }
                 AdapterSQL_SW3_Report_Status.Update(TBL_SW3_Report_status);
@@ -201,13 +201,13 @@ namespace DalbeNo
                         {
                             if (Convert.ToInt32(row["REFERENCE"]) == 47)
                             {
-                                row[1] = Convert.ToString("Face Add - Hikvision");
-                                row[2] = Convert.ToString("Face Add - Hikvision");
+                                row[1] = "Face Add - Hikvision";
+                                row[2] = "Face Add - Hikvision";
                             }
                             if (Convert.ToInt32(row["REFERENCE"]) == 48)
                             {
-                                row[1] = Convert.ToString("Face Remove - Hikvision");
-                                row[2] = Convert.ToString("Face Remove - Hikvision");
+                                row[1] = "Face Remove - Hikvision";
+                                row[2] = "Face Remove - Hikvision";
                             }
                         }
                         AdapterAccess_SW3_Report_Status.Update(TBL_SW3_Report_status);

@@ -242,8 +242,8 @@ namespace LanbeVel
 
             // update table
             TBL_DeviceSave.Rows.Add(null, Class_References.Device_No, Class_References.Device_Name, Class_References.Device_Serial,
-                                Class_References.Entry_Readername, Convert.ToInt32(Class_References.Entry_ReaderRef), Class_References.Exit_Readername,
-                                Convert.ToInt32(Class_References.Exit_ReaderRef), Class_References.Device_Verify, Class_References.Device_CheckRegis);
+                                Class_References.Entry_Readername, Class_References.Entry_ReaderRef, Class_References.Exit_Readername,
+                                Class_References.Exit_ReaderRef, Class_References.Device_Verify, Class_References.Device_CheckRegis);
             Adapter_DeviceSave.Update(TBL_DeviceSave);
 
             // close connection
