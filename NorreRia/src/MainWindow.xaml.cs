@@ -1069,9 +1069,8 @@ namespace LanbeVel
                 {
                     System.Console.WriteLine("begin met update");
                     Class_References.SW3_CardDB_Used_Ref = Convert.ToInt32(this.TBL_Data_CheckExit.Rows[0][0]);
-                    string Response = string.Empty;
                     string Command3l = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S22 X" + Class_References.SW3_CardDB_Used_Ref.ToString() + " V0]";
-                    Response = this.external_Link.TransmitMessage(Command3l);
+                    this.external_Link.TransmitMessage(Command3l);
 
                     Class_References.Response = "Exit Mode:\nAccess Granted Transaction";
 
@@ -1358,7 +1357,7 @@ namespace LanbeVel
                 // if there are any available db refers
                 if (!(this.TBL_SendDataSW3_DB.Rows.Count > 0))
                 {
-                    _ = MessageBox.Show("Databse range full!\nNo available record found in\ndatabase range for visitor information.\nPlease contact your system administrator.", "NorreRia Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("Databse range full!\nNo available record found in\ndatabase range for visitor information.\nPlease contact your system administrator.", "NorreRia Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
                     if (Class_References.DebugLog)
                     {
@@ -1538,10 +1537,7 @@ namespace LanbeVel
         public static string GetWiFiIP()
         {
             string result = "";
-            IPHostEntry host = null;
-            string strHostName = null;
-            strHostName = Environment.MachineName;
-            host = Dns.GetHostEntry(strHostName);
+            IPHostEntry host = Dns.GetHostEntry(Environment.MachineName);
 
             foreach (IPAddress ip in host.AddressList)
             {
@@ -1671,20 +1667,13 @@ namespace LanbeVel
         /// </summary>
         public void UpdateExtLink_CardDB()
         {
-            string Response = string.Empty;
-
             try
             {
-                DateTime time1 = DateTime.Now;
-                DateTime time2 = time1.AddHours(8);
                 string ectname = Class_References.data_Surname?.Replace("'", "''");
                 string ectname2 = Class_References.data_Initials?.Replace("'", "''");
-                string ectcd_issue = DateTime.Now.ToString();
-                string ectcd_expire = time2.ToString();
                 int ectarea = Class_References.CardDB_AreaGRP;
-                string ectphcell = "12345";
                 string CommandDB = "T2100[1|DBT_CD|UPDATE CARD_DATA SET NAME = '" + ectname + "', FIRST_NAMES = '" + ectname2 + "', AREA_GRP = '" + ectarea.ToString() + "', STATUS = 1 WHERE REFERENCE=" + Class_References.SW3_CardDB_Used_Ref.ToString() + "]";
-                Response = this.external_Link.TransmitMessage(CommandDB);
+                this.external_Link.TransmitMessage(CommandDB);
                 if (Class_References.DebugLog)
                 {
                     Class_References.LogCount++;
@@ -1706,12 +1695,10 @@ namespace LanbeVel
         /// </summary>
         public void UpdateExtLink_RAM()
         {
-            string Response = string.Empty;
-
             try
             {
                 string CommandDB = "T2100[reload RAM|DBT_CD|UPDATE_CARD_CD " + Class_References.SW3_CardDB_Used_Ref.ToString() + "|0]";
-                Response = this.external_Link.TransmitMessage(CommandDB);
+                this.external_Link.TransmitMessage(CommandDB);
                 if (Class_References.DebugLog)
                 {
                     Class_References.LogCount++;
@@ -1733,7 +1720,6 @@ namespace LanbeVel
         /// </summary>
         public void TriggerLatch()
         {
-            string Response = string.Empty;
             try
             {
                 foreach (var data in Class_References.list_ReaderOutput)
@@ -1741,7 +1727,7 @@ namespace LanbeVel
                     if (Class_References.Triggered_ReaderRef == Convert.ToInt32(data.Item2))
                     {
                         string CommandOn = "T3000[T3 N" + data.Item4.ToString() + " S50 X0 V1]";
-                        Response = this.external_Link.TransmitMessage(CommandOn);
+                        this.external_Link.TransmitMessage(CommandOn);
                     }
                 }
             }
@@ -1837,8 +1823,6 @@ namespace LanbeVel
         /// </summary>
         private void ExtLink_NotFound()
         {
-            string Response = string.Empty;
-
             try
             {
                 string Commandl = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S35 X0 V0]";
@@ -1847,11 +1831,6 @@ namespace LanbeVel
             catch (Exception)
             {
             }
-
-            if (!string.IsNullOrEmpty(Response))
-            {
-                MessageBox.Show(string.Format("Response: {0}", Response));
-            }
         }
 
         /// <summary>
@@ -1859,8 +1838,6 @@ namespace LanbeVel
         /// </summary>
         private void ExtLink_Disabled()
         {
-            string Response = string.Empty;
-
             try
             {
                 string Commandl = "T3000[T1 N" + Class_References.Triggered_ReaderRef.ToString() + " S24 X" + Class_References.SW3_CardDB_Used_Ref.ToString() + " V0]";
@@ -1870,11 +1847,6 @@ namespace LanbeVel
             }
             catch (Exception)
             {
-            }
-
-            if (!string.IsNullOrEmpty(Response))
-            {
-                MessageBox.Show(string.Format("Response: {0}", Response));
             }
         }
 
@@ -2196,8 +2168,7 @@ namespace LanbeVel
 
             if (this.TBL_TrigName.Rows.Count == 0)
             {
-                int REF2 = 2;
-                string sql = "INSERT INTO BUTTON_TRIGGERS ([REFERENCE],[TRIGGER1],[TRIGGER2],[TRIGGER3]) VALUES(" + REF2.ToString() + ",'Trig Name1','Trig Name2','Trig Name3')";
+                string sql = "INSERT INTO BUTTON_TRIGGERS ([REFERENCE],[TRIGGER1],[TRIGGER2],[TRIGGER3]) VALUES(2,'Trig Name1','Trig Name2','Trig Name3')";
 
                 using (OleDbCommand cmd = new OleDbCommand(sql, this.OLEConnection_Trigger))
                 {
@@ -2262,17 +2233,14 @@ namespace LanbeVel
         /// </summary>
         private void ButtonTriggers()
         {
-            string[] BTtrigger;
-            BTtrigger = Class_References.Inputdata.Split('|');
+            string[] BTtrigger = Class_References.Inputdata.Split('|');
 
             if (BTtrigger[0] == "BT1")
             {
                 if (!string.IsNullOrEmpty(Class_References.Trigger1))
                 {
-                    string Response = string.Empty;
                     string Commandl = "T3000[" + Class_References.Trigger1 + "]";
-
-                    Response = this.external_Link.TransmitMessage(Commandl);
+                    this.external_Link.TransmitMessage(Commandl);
                 }
 
                 if (Class_References.Notify_Display)
@@ -2285,10 +2253,8 @@ namespace LanbeVel
             {
                 if (!string.IsNullOrEmpty(Class_References.Trigger2))
                 {
-                    string Response = string.Empty;
                     string Commandl = "T3000[" + Class_References.Trigger2 + "]";
-
-                    Response = this.external_Link.TransmitMessage(Commandl);
+                    this.external_Link.TransmitMessage(Commandl);
                 }
 
                 if (Class_References.Notify_Display)
@@ -2301,10 +2267,8 @@ namespace LanbeVel
             {
                 if (!string.IsNullOrEmpty(Class_References.Trigger3))
                 {
-                    string Response = string.Empty;
                     string Commandl = "T3000[" + Class_References.Trigger3 + "]";
-
-                    Response = this.external_Link.TransmitMessage(Commandl);
+                    this.external_Link.TransmitMessage(Commandl);
                 }
 
                 if (Class_References.Notify_Display)

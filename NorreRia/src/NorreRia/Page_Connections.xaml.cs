@@ -44,10 +44,7 @@ namespace LanbeVel
         public static string GetWiFiIP()
         {
             string out_addr = "";
-            IPHostEntry host;
-            string _addr = null;
-            _addr = Environment.MachineName;
-            host = Dns.GetHostEntry(_addr);
+            IPHostEntry host = Dns.GetHostEntry(Environment.MachineName);
             foreach (IPAddress ip in host.AddressList)
             {
                 if (ip.AddressFamily == AddressFamily.InterNetwork)

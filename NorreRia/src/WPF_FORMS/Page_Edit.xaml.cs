@@ -114,8 +114,7 @@ namespace LanbeVel
         {
             if (ChangesMade == true)
             {
-                MessageBoxResult result = MessageBoxResult.None;
-                result = MessageBox.Show("Do you want to save the changes that was made?", "Question", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                MessageBoxResult result = MessageBox.Show("Do you want to save the changes that was made?", "Question", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (result == MessageBoxResult.Yes)
                 {
                     Save_DeviceChanges_TBL();
