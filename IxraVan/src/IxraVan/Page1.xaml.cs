@@ -109,7 +109,6 @@ namespace DalbeNo
             foreach (DataRow dr in TBL_SW3PC.Rows)
             {
                 List<Class_AppOption> lv_PCS = new List<Class_AppOption>();
-                lv_PCS.Clear();
 
                 string CMDref = dr[0].ToString();
                 string CMDname = dr[1].ToString();
@@ -191,8 +190,7 @@ namespace DalbeNo
 
             for (int i = 0; i < Count_Items; i++)
             {
-                object dc = LVapps.Items[i];
-                List<Class_AppOption> Temp_Option = dc as List<Class_AppOption>;
+                List<Class_AppOption> Temp_Option = LVapps.Items[i] as List<Class_AppOption>;
 
                 if (i == SelectedItem)
                 {
