@@ -1528,51 +1528,6 @@ namespace LanbeVel
 
         #endregion
 
-        #region *** get wifi ip address ***
-
-        /// <summary>
-        /// Get WiFi IP address
-        /// </summary>
-        /// <returns>Ip as string</returns>
-        public static string GetWiFiIP()
-        {
-            string result = "";
-            IPHostEntry host = Dns.GetHostEntry(Environment.MachineName);
-
-            foreach (IPAddress ip in host.AddressList)
-            {
-                if (ip.AddressFamily == AddressFamily.InterNetwork)
-                {
-                    result = Convert.ToString(ip);
-                }
-            }
-
-            return result;
-        }
-
-        /// <summary>
-        /// Getting the local IP address
-        /// </summary>
-        /// <returns>IP as string</returns>
-        /// <exception cref="Exception">General excepton</exception>
-        public static string GetLocalIPAddress1()
-        {
-            IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
-
-            foreach (IPAddress ip in host.AddressList)
-            {
-                MessageBox.Show(ip.ToString());
-
-                if (ip.AddressFamily == AddressFamily.InterNetwork)
-                {
-                    return ip.ToString();
-                }
-            }
-            throw new Exception("Local IP Address Not Found!");
-        }
-
-        #endregion
-
         #region *** SW3Server stuff ***
         /// <summary>
         /// SW3Server - btn start conection
