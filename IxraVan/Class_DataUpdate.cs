@@ -134,8 +134,11 @@ namespace DalbeNo
                 ConnectionSQL_SW3_Report.Close();
                 Thread.Sleep(1000);
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ConnectionSQL_SW3_Report.Close();
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+            }
         }
 
         public static void Load_SW3_Report_Access()
@@ -221,8 +224,11 @@ namespace DalbeNo
                     return;
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ConnectionAccess_SW3_Report.Close();
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
+            }
 
            
         }
@@ -259,9 +265,11 @@ namespace DalbeNo
                     ConnectionAccess_SW3Database.Close();
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 Console.WriteLine("Error ");
+                ConnectionAccess_SW3Database.Close();
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
             }
         }
 
@@ -273,15 +281,20 @@ namespace DalbeNo
 
             OLEConnectionAccess_SW3BioTemplet.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + query + ";Persist Security Info=False";
             OLEConnectionAccess_SW3BioTemplet.Open();
-
-            Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
-            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = ? WHERE REFERENCE > 0";
-            using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query_wav, OLEConnectionAccess_SW3BioTemplet))
+            try
             {
-                command.Parameters.AddWithValue("?", bytes);
-                command.ExecuteNonQuery();
+                Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
+                string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = ? WHERE REFERENCE > 0";
+                using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query_wav, OLEConnectionAccess_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("?", bytes);
+                    command.ExecuteNonQuery();
+                }
             }
-            OLEConnectionAccess_SW3BioTemplet.Close();
+            finally
+            {
+                OLEConnectionAccess_SW3BioTemplet.Close();
+            }
         }
 
         public static void Insert_Templet_SQL()
@@ -290,44 +303,49 @@ namespace DalbeNo
 
             SQLConnection_SW3BioTemplet.ConnectionString = query;
             SQLConnection_SW3BioTemplet.Open();
-
-            Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
-            string query_f2 = @"UPDATE FP_CARDS SET [FINGER2] = @TEMPLET WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_f2, SQLConnection_SW3BioTemplet))
+            try
             {
-                command.Parameters.AddWithValue("@TEMPLET", bytes);
-                command.ExecuteNonQuery();
+                Byte[] bytes = Encoding.ASCII.GetBytes("Hikvision Templet");
+                string query_f2 = @"UPDATE FP_CARDS SET [FINGER2] = @TEMPLET WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_f2, SQLConnection_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("@TEMPLET", bytes);
+                    command.ExecuteNonQuery();
+                }
+                string query_f2_2 = @"UPDATE FP_CARDS SET [FINGER2_2] = @TEMPLET WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_f2_2, SQLConnection_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("@TEMPLET", bytes);
+                    command.ExecuteNonQuery();
+                }
+                string query_qface = @"UPDATE FP_CARDS SET [Q_FACE] = 10 WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_qface, SQLConnection_SW3BioTemplet))
+                {
+                    command.ExecuteNonQuery();
+                }
+                string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_wav, SQLConnection_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("@TEMPLET", bytes);
+                    command.ExecuteNonQuery();
+                }
+                string query_pt = @"UPDATE FP_CARDS SET [PALMTEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_pt, SQLConnection_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("@TEMPLET", bytes);
+                    command.ExecuteNonQuery();
+                }
+                string query_fv = @"UPDATE FP_CARDS SET [FVP_1] = @TEMPLET WHERE REFERENCE > 0";
+                using (SqlCommand command = new SqlCommand(query_fv, SQLConnection_SW3BioTemplet))
+                {
+                    command.Parameters.AddWithValue("@TEMPLET", bytes);
+                    command.ExecuteNonQuery();
+                }
             }
-            string query_f2_2 = @"UPDATE FP_CARDS SET [FINGER2_2] = @TEMPLET WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_f2_2, SQLConnection_SW3BioTemplet))
+            finally
             {
-                command.Parameters.AddWithValue("@TEMPLET", bytes);
-                command.ExecuteNonQuery();
+                SQLConnection_SW3BioTemplet.Close();
             }
-            string query_qface = @"UPDATE FP_CARDS SET [Q_FACE] = 10 WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_qface, SQLConnection_SW3BioTemplet))
-            {
-                command.ExecuteNonQuery();
-            }
-            string query_wav = @"UPDATE FP_CARDS SET [WAVETEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_wav, SQLConnection_SW3BioTemplet))
-            {
-                command.Parameters.AddWithValue("@TEMPLET", bytes);
-                command.ExecuteNonQuery();
-            }
-            string query_pt = @"UPDATE FP_CARDS SET [PALMTEMPLATE] = @TEMPLET WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_pt, SQLConnection_SW3BioTemplet))
-            {
-                command.Parameters.AddWithValue("@TEMPLET", bytes);
-                command.ExecuteNonQuery();
-            }
-            string query_fv = @"UPDATE FP_CARDS SET [FVP_1] = @TEMPLET WHERE REFERENCE > 0";
-            using (SqlCommand command = new SqlCommand(query_fv, SQLConnection_SW3BioTemplet))
-            {
-                command.Parameters.AddWithValue("@TEMPLET", bytes);
-                command.ExecuteNonQuery();
-            }
-            SQLConnection_SW3BioTemplet.Close();
         }
 
         public static void Create_TBL_Access()
@@ -335,37 +353,41 @@ namespace DalbeNo
             string ConnString_Access = @"C:\Softwin3\database\Report.mdb";
             try
             {
-                OleDb.OleDbConnection Conn1 = new OleDb.OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConnString_Access + @";Persist Security Info=False");
-                Conn1.Open();
-                string sql = " [REF] Text, [KEY_COUNT] Text";
-                OleDb.OleDbCommand comm = new OleDb.OleDbCommand();
-                comm.Connection = Conn1;
-                comm.CommandText = "CREATE TABLE FACE(" + sql + ")";
-                comm.ExecuteNonQuery();
-                string query = @"INSERT INTO FACE (REF,KEY_COUNT) VALUES('1','MQ==')";
-                using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query, Conn1))
+                using (OleDb.OleDbConnection Conn1 = new OleDb.OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConnString_Access + @";Persist Security Info=False"))
                 {
-                    command.ExecuteNonQuery();
+                    Conn1.Open();
+                    string sql = " [REF] Text, [KEY_COUNT] Text";
+                    OleDb.OleDbCommand comm = new OleDb.OleDbCommand();
+                    comm.Connection = Conn1;
+                    comm.CommandText = "CREATE TABLE FACE(" + sql + ")";
+                    comm.ExecuteNonQuery();
+                    string query = @"INSERT INTO FACE (REF,KEY_COUNT) VALUES('1','MQ==')";
+                    using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query, Conn1))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                    comm.Connection.Close();
                 }
-                comm.Connection.Close();
             }
             catch (Exception) { }
 
             try
             {
-                OleDb.OleDbConnection Conn2 = new OleDb.OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConnString_Access + @";Persist Security Info=False");
-                Conn2.Open();
-                string sql = " [REF] Text, [SITE] Text";
-                OleDb.OleDbCommand comm = new OleDb.OleDbCommand();
-                comm.Connection = Conn2;
-                comm.CommandText = "CREATE TABLE FACESITE(" + sql + ")";
-                comm.ExecuteNonQuery();
-                string query = @"INSERT INTO FACESITE (REF,SITE) VALUES('1','x')";
-                using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query, Conn2))
+                using (OleDb.OleDbConnection Conn2 = new OleDb.OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConnString_Access + @";Persist Security Info=False"))
                 {
-                    command.ExecuteNonQuery();
+                    Conn2.Open();
+                    string sql = " [REF] Text, [SITE] Text";
+                    OleDb.OleDbCommand comm = new OleDb.OleDbCommand();
+                    comm.Connection = Conn2;
+                    comm.CommandText = "CREATE TABLE FACESITE(" + sql + ")";
+                    comm.ExecuteNonQuery();
+                    string query = @"INSERT INTO FACESITE (REF,SITE) VALUES('1','x')";
+                    using (OleDb.OleDbCommand command = new OleDb.OleDbCommand(query, Conn2))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                    comm.Connection.Close();
                 }
-                comm.Connection.Close();
             }
             catch (Exception) { }
         }
@@ -399,7 +421,9 @@ namespace DalbeNo
                 ConnectionAccess_SW3_Config.Close();
             }
             catch
-            { }
+            {
+                ConnectionAccess_SW3_Config.Close();
+            }
 
             try
             {
@@ -424,7 +448,9 @@ namespace DalbeNo
                 ConnectionAccess_SW3_Config.Close();
             }
             catch
-            { }
+            {
+                ConnectionAccess_SW3_Config.Close();
+            }
 
         }
 
@@ -449,7 +475,10 @@ namespace DalbeNo
                 comm.Connection.Close();
                 ConnectionSQL_SW3_Report.Close();
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                ConnectionSQL_SW3_Report.Close();
+            }
 
         }
 

@@ -71,7 +71,7 @@ namespace DalbeNo
 
                 if (Reg_Get.GetValue("SQLInstanceName") == null)
                 {
-                    txt_TypeInfo.Text = "SQL Instance Name";
+                    txt_TypeInfo.Text = "";
                 }
                 else
                 {
@@ -127,6 +127,7 @@ namespace DalbeNo
 
             RegSave.SetValue("DBType", Class_References.DB_Type);
             RegSave.SetValue("HideConfig", "false");
+            RegSave.Close();
 
         }
 

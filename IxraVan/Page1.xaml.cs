@@ -72,6 +72,7 @@ namespace DalbeNo
                 }
                 catch
                 {
+                    SQLConnection_SQLPC.Close();
                     MessageBox.Show("SQL Database Error!\nNo connection with SQL database\nSolnovan login name and password not valid\nor incorrect instance name provided.\nPlease contact your system administrator.", "CALLAREL_IDScan Configuration Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
 

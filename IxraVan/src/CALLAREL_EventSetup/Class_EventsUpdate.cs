@@ -370,6 +370,7 @@ namespace DalbeNo
             Microsoft.Win32.RegistryKey key;
             key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\SC_Modules\\SC_HIKFacial");
             key.SetValue("VirtualReader", Class_References.Virtual_Reader_Ref);
+            key.Close();
         }
     }
 }
