@@ -709,6 +709,7 @@ namespace LanbeVel
             }
             catch
             {
+                Class_References.SQL_Connection_OK = false;
                 this.Cursor = Cursors.Arrow;
                 MessageBox.Show("Log-in failed", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -1179,6 +1180,7 @@ namespace LanbeVel
                 }
                 catch
                 {
+                    this.Cursor = Cursors.Arrow;
                     MessageBox.Show("SQL Connection Error. Saving visitor failed", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
@@ -1236,6 +1238,7 @@ namespace LanbeVel
                     Class_References.LogCount = 0;
                 }
 
+                this.Cursor = Cursors.Arrow;
                 MessageBox.Show("Database Update error. Can not save visitor record" + Environment.NewLine + ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -1499,7 +1502,7 @@ namespace LanbeVel
 
             if (Class_References.DBType == "SQL")
             {
-                this.Adapter_Data_CheckDup_SQL = new SqlDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE REFERENCE > 0 AND ID_NUMBER = @ID_NUMBER AND REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE < " + Class_References.CardDB_StopXREF.ToString(), this.SQLConnection_Data_CheckDup);
+                this.Adapter_Data_CheckDup_SQL = new SqlDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE REFERENCE > 0 AND ID_NUMBER = @ID_NUMBER AND (REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " OR REFERENCE > " + Class_References.CardDB_StopXREF.ToString() + ")", this.SQLConnection_Data_CheckDup);
                 this.Adapter_Data_CheckDup_SQL.SelectCommand.Parameters.AddWithValue("@ID_NUMBER", Class_References.data_IDnum ?? string.Empty);
                 this.Builder_Data_CheckDup_SQL = new SqlCommandBuilder(this.Adapter_Data_CheckDup_SQL);
                 this.Adapter_Data_CheckDup_SQL.Fill(this.TBL_Data_CheckDup);
@@ -1507,7 +1510,7 @@ namespace LanbeVel
             }
             else
             {
-                this.Adapter_Data_CheckDup = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE ID_NUMBER = ? AND  REFERENCE > 0 AND REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " AND REFERENCE < " + Class_References.CardDB_StopXREF.ToString(), this.OLEConnection_Data_CheckDup);
+                this.Adapter_Data_CheckDup = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, ID_NUMBER FROM CARD_DATA WHERE ID_NUMBER = ? AND  REFERENCE > 0 AND (REFERENCE < " + Class_References.CardDB_StartXREF.ToString() + " OR REFERENCE > " + Class_References.CardDB_StopXREF.ToString() + ")", this.OLEConnection_Data_CheckDup);
                 this.Adapter_Data_CheckDup.SelectCommand.Parameters.AddWithValue("?", Class_References.data_IDnum ?? string.Empty);
                 this.Builder_Data_CheckDup = new OleDbCommandBuilder(this.Adapter_Data_CheckDup);
                 this.Adapter_Data_CheckDup.Fill(this.TBL_Data_CheckDup);
@@ -2174,6 +2177,7 @@ namespace LanbeVel
 
         private void MenuItem_Exit_Click(object sender, RoutedEventArgs e)
         {
+            this.CloseServer = true;
             this.Close();
         }
 
@@ -2282,12 +2286,12 @@ namespace LanbeVel
                     version = text.Split('.');
                 }
 
-                string server = string.Concat(version[0], version[1], version[2], version[3]);
-                int serverv = Convert.ToInt32(server);
+                string server = string.Join(".", version[0], version[1], version[2], version[3]);
+                Version serverv = new Version(server);
 
                 string[] local = this.AssemblyVersion.Split('.');
-                string useing = string.Concat(local[0], local[1], local[2], local[3]);
-                int userv = Convert.ToInt32(useing);
+                string useing = string.Join(".", local[0], local[1], local[2], local[3]);
+                Version userv = new Version(useing);
 
                 if (serverv > userv)
                 {
@@ -2326,8 +2330,11 @@ namespace LanbeVel
                 WebClient web5 = new WebClient();
                 web5.DownloadFile("https://downloads.example/Downloads/CALLAREL_IDScan/info.txt", dir + "\\info.txt");
             }
-            catch
+            catch (Exception ex)
             {
+                this.Cursor = Cursors.Arrow;
+                MessageBox.Show("Update download failed" + Environment.NewLine + ex.Message, "Update Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             // Start Update Program
