@@ -94,6 +94,7 @@ namespace LanbeVel
                 Class_References.Ext_IP = Convert.ToString(Reg_Load.GetValue("EXT_IP", null));
                 txt_Ext_IP.Text = Class_References.Ext_IP;
             }
+            Reg_Load.Close();
             Save_OnStart = false;
 
 

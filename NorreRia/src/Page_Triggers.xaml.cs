@@ -284,24 +284,30 @@ namespace LanbeVel
             String PATH = curDir + "\\Devices.mdb";
             OLEConnection_Trigger.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + PATH + ";Persist Security Info=False";
             OLEConnection_Trigger.Open();
-            String reader = cmb_Readers.SelectedValue.ToString();
-            String readerno = cmb_Readers.SelectedIndex.ToString();
-            String output = cmb_Outputs.SelectedValue.ToString();
-            String outputno = cmb_Outputs.SelectedIndex.ToString();
-            String trigger = "T3 N" + outputno + " S50 X0 V1";
-
-            String STRINGCOMMAND = "INSERT INTO READER_TRIGGERS (READER_XREF,READER_NAME,OUTPUT_XREF,OUTPUT_NAME,EVENT_TRIGGER) " + "VALUES(?,?,?,?,?)";
-            using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger))
+            try
             {
-                cmd.Parameters.AddWithValue("@READER_XREF", readerno);
-                cmd.Parameters.AddWithValue("@READER_NAME", reader);
-                cmd.Parameters.AddWithValue("@OUTPUT_XREF", outputno);
-                cmd.Parameters.AddWithValue("@OUTPUT_NAME", output);
-                cmd.Parameters.AddWithValue("@EVENT_TRIGGER", trigger);
-                cmd.ExecuteNonQuery();
+                String reader = cmb_Readers.SelectedValue.ToString();
+                String readerno = cmb_Readers.SelectedIndex.ToString();
+                String output = cmb_Outputs.SelectedValue.ToString();
+                String outputno = cmb_Outputs.SelectedIndex.ToString();
+                String trigger = "T3 N" + outputno + " S50 X0 V1";
+
+                String STRINGCOMMAND = "INSERT INTO READER_TRIGGERS (READER_XREF,READER_NAME,OUTPUT_XREF,OUTPUT_NAME,EVENT_TRIGGER) " + "VALUES(?,?,?,?,?)";
+                using (OleDbCommand cmd = new OleDbCommand(STRINGCOMMAND, OLEConnection_Trigger))
+                {
+                    cmd.Parameters.AddWithValue("@READER_XREF", readerno);
+                    cmd.Parameters.AddWithValue("@READER_NAME", reader);
+                    cmd.Parameters.AddWithValue("@OUTPUT_XREF", outputno);
+                    cmd.Parameters.AddWithValue("@OUTPUT_NAME", output);
+                    cmd.Parameters.AddWithValue("@EVENT_TRIGGER", trigger);
+                    cmd.ExecuteNonQuery();
+                }
             }
-            OLEConnection_Trigger.Close();
-            this.Cursor = Cursors.Arrow;
+            finally
+            {
+                OLEConnection_Trigger.Close();
+                this.Cursor = Cursors.Arrow;
+            }
             Load_ReaderOutput_List();
         }
 

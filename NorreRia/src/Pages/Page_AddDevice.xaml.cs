@@ -43,7 +43,6 @@ namespace LanbeVel
 
         public Page_AddDevice()
         {
-            Class_SW3Listner.Trig_Add_SN += new EventHandler(Insert_NewSN);
             InitializeComponent();
 
             if(Class_References.DBType == "SQL")
@@ -81,11 +80,14 @@ namespace LanbeVel
                 cmb_ExitReaders.SelectedValuePath = TBL_Reader.Columns[1].ToString();
                 cmb_ExitReaders.SelectedIndex = 0;
 
-                Class_References.Entry_ReaderRef = cmb_EntryReaders.SelectedIndex;
-                Class_References.Entry_Readername = cmb_EntryReaders.SelectedValue.ToString();
+                if (cmb_EntryReaders.SelectedIndex >= 0)
+                {
+                    Class_References.Entry_ReaderRef = cmb_EntryReaders.SelectedIndex;
+                    Class_References.Entry_Readername = cmb_EntryReaders.SelectedValue.ToString();
 
-                Class_References.Exit_ReaderRef = cmb_ExitReaders.SelectedIndex;
-                Class_References.Exit_Readername = cmb_ExitReaders.SelectedValue.ToString();
+                    Class_References.Exit_ReaderRef = cmb_ExitReaders.SelectedIndex;
+                    Class_References.Exit_Readername = cmb_ExitReaders.SelectedValue.ToString();
+                }
 
                 OLEConnection_Reader.Close();
             }
@@ -124,18 +126,32 @@ namespace LanbeVel
                 cmb_ExitReaders.SelectedValuePath = TBL_Reader.Columns[1].ToString();
                 cmb_ExitReaders.SelectedIndex = 0;
 
-                Class_References.Entry_ReaderRef = cmb_EntryReaders.SelectedIndex;
-                Class_References.Entry_Readername = cmb_EntryReaders.SelectedValue.ToString();
+                if (cmb_EntryReaders.SelectedIndex >= 0)
+                {
+                    Class_References.Entry_ReaderRef = cmb_EntryReaders.SelectedIndex;
+                    Class_References.Entry_Readername = cmb_EntryReaders.SelectedValue.ToString();
 
-                Class_References.Exit_ReaderRef = cmb_ExitReaders.SelectedIndex;
-                Class_References.Exit_Readername = cmb_ExitReaders.SelectedValue.ToString();
+                    Class_References.Exit_ReaderRef = cmb_ExitReaders.SelectedIndex;
+                    Class_References.Exit_Readername = cmb_ExitReaders.SelectedValue.ToString();
+                }
 
                 SQLConnection_Reader.Close();
             }
             catch
             {
+                SQLConnection_Reader.Close();
                 MessageBox.Show("Can not connect to Softwin3 SQL database\nSQL Connection Error", "Error loading Database", MessageBoxButton.OK, MessageBoxImage.Error);
             }
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            Class_SW3Listner.Trig_Add_SN += new EventHandler(Insert_NewSN);
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            Class_SW3Listner.Trig_Add_SN -= new EventHandler(Insert_NewSN);
         }
 
         #endregion
@@ -232,23 +248,27 @@ namespace LanbeVel
             // Adapater
             OLEConnection_DeviceSave.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path + ";Persist Security Info=False";
             OLEConnection_DeviceSave.Open();
+            try
+            {
+                // create readers table
+                TBL_DeviceSave.Clear();
+                Adapter_DeviceSave = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, DEVICE_XREF, DEVICE_NAME, DEVICE_SERIAL, ENTRY_READERNAME, ENTRY_READERREF," +
+                    "EXIT_READERNAME, EXIT_READERREF, DEVICE_VERIFY, VERIFY_REGIS FROM SCANNERS", OLEConnection_DeviceSave);
+                Builder_DeviceSave = new OleDbCommandBuilder(Adapter_DeviceSave);
+                Adapter_DeviceSave.Fill(TBL_DeviceSave);
 
-            // create readers table
-            TBL_DeviceSave.Clear();
-            Adapter_DeviceSave = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, DEVICE_XREF, DEVICE_NAME, DEVICE_SERIAL, ENTRY_READERNAME, ENTRY_READERREF," +
-                "EXIT_READERNAME, EXIT_READERREF, DEVICE_VERIFY, VERIFY_REGIS FROM SCANNERS", OLEConnection_DeviceSave);
-            Builder_DeviceSave = new OleDbCommandBuilder(Adapter_DeviceSave);
-            Adapter_DeviceSave.Fill(TBL_DeviceSave);
-
-            // update table
-            TBL_DeviceSave.Rows.Add(null, Class_References.Device_No, Class_References.Device_Name, Class_References.Device_Serial,
-                                Class_References.Entry_Readername, Class_References.Entry_ReaderRef, Class_References.Exit_Readername,
-                                Class_References.Exit_ReaderRef, Class_References.Device_Verify, Class_References.Device_CheckRegis);
-            Adapter_DeviceSave.Update(TBL_DeviceSave);
-
-            // close connection
-            OLEConnection_DeviceSave.Close();
-            this.Cursor = Cursors.Arrow;
+                // update table
+                TBL_DeviceSave.Rows.Add(null, Class_References.Device_No, Class_References.Device_Name, Class_References.Device_Serial,
+                                    Class_References.Entry_Readername, Class_References.Entry_ReaderRef, Class_References.Exit_Readername,
+                                    Class_References.Exit_ReaderRef, Class_References.Device_Verify, Class_References.Device_CheckRegis);
+                Adapter_DeviceSave.Update(TBL_DeviceSave);
+            }
+            finally
+            {
+                // close connection
+                OLEConnection_DeviceSave.Close();
+                this.Cursor = Cursors.Arrow;
+            }
             // clear fields
             txt_DevName.Text = "";
             txt_DevSerial.Text = "";

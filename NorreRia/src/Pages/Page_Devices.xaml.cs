@@ -166,6 +166,7 @@ namespace LanbeVel
             Class_References.DBType = dbType;
             RegistryKey Reg_Save = Registry.CurrentUser.CreateSubKey("Software\\SC_Modules\\SC_VisScanReg");
             Reg_Save.SetValue("DBtype", dbType);
+            Reg_Save.Close();
             lbl_DBType.Content = dbType;
         }
     }

@@ -172,7 +172,8 @@ namespace LanbeVel
             }
             catch
             {
-
+                OLEConnection_Reader.Close();
+                MessageBox.Show("Can not connect to Softwin3 Access database\nDatabase missing or corrupt", "Error loading Database", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -368,23 +369,28 @@ namespace LanbeVel
             DB_Path = DB_Path + @"\Devices.mdb";
             OLEConnection_DeviceChange.ConnectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + DB_Path + @";Persist Security Info=False";
             OLEConnection_DeviceChange.Open();
-            TBL_DeviceChange.Clear();
-            Adapter_DeviceChange = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, DEVICE_XREF, DEVICE_NAME, ENTRY_READERNAME, ENTRY_READERREF, EXIT_READERNAME, EXIT_READERREF, DEVICE_VERIFY, VERIFY_REGIS FROM SCANNERS WHERE REFERENCE = ?", OLEConnection_DeviceChange);
-            Adapter_DeviceChange.SelectCommand.Parameters.AddWithValue("@REFERENCE", Class_References.Device_Selected_Xref);
-            Builder_DeviceChange = new OleDbCommandBuilder(Adapter_DeviceChange);
-            Adapter_DeviceChange.Fill(TBL_DeviceChange);
-            TBL_DeviceChange.Rows[0][1] = txt_New_DeviceRef.Text;
-            TBL_DeviceChange.Rows[0][2] = txt_New_DeviceName.Text;
-            TBL_DeviceChange.Rows[0][3] = Class_References.Entry_Readername;
-            TBL_DeviceChange.Rows[0][4] = Class_References.Entry_ReaderRef;
-            TBL_DeviceChange.Rows[0][5] = Class_References.Exit_Readername;
-            TBL_DeviceChange.Rows[0][6] = Class_References.Exit_ReaderRef;
-            TBL_DeviceChange.Rows[0][7] = Class_References.Device_Verify;
-            TBL_DeviceChange.Rows[0]["VERIFY_REGIS"] = Class_References.Device_CheckRegis;
-            Adapter_DeviceChange.Update(TBL_DeviceChange);
-            
-            OLEConnection_DeviceChange.Close();
-            this.Cursor = System.Windows.Input.Cursors.Arrow;                       
+            try
+            {
+                TBL_DeviceChange.Clear();
+                Adapter_DeviceChange = new OleDbDataAdapter("SELECT DISTINCT REFERENCE, DEVICE_XREF, DEVICE_NAME, ENTRY_READERNAME, ENTRY_READERREF, EXIT_READERNAME, EXIT_READERREF, DEVICE_VERIFY, VERIFY_REGIS FROM SCANNERS WHERE REFERENCE = ?", OLEConnection_DeviceChange);
+                Adapter_DeviceChange.SelectCommand.Parameters.AddWithValue("@REFERENCE", Class_References.Device_Selected_Xref);
+                Builder_DeviceChange = new OleDbCommandBuilder(Adapter_DeviceChange);
+                Adapter_DeviceChange.Fill(TBL_DeviceChange);
+                TBL_DeviceChange.Rows[0][1] = txt_New_DeviceRef.Text;
+                TBL_DeviceChange.Rows[0][2] = txt_New_DeviceName.Text;
+                TBL_DeviceChange.Rows[0][3] = Class_References.Entry_Readername;
+                TBL_DeviceChange.Rows[0][4] = Class_References.Entry_ReaderRef;
+                TBL_DeviceChange.Rows[0][5] = Class_References.Exit_Readername;
+                TBL_DeviceChange.Rows[0][6] = Class_References.Exit_ReaderRef;
+                TBL_DeviceChange.Rows[0][7] = Class_References.Device_Verify;
+                TBL_DeviceChange.Rows[0]["VERIFY_REGIS"] = Class_References.Device_CheckRegis;
+                Adapter_DeviceChange.Update(TBL_DeviceChange);
+            }
+            finally
+            {
+                OLEConnection_DeviceChange.Close();
+                this.Cursor = System.Windows.Input.Cursors.Arrow;
+            }
         }    
 
         #endregion
